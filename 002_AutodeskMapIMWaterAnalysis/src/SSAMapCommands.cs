@@ -80,7 +80,7 @@ namespace Autodesk.Map.IM.WaterAnalysis
 
             //start command
             ProcessStartInfo startInfo = new ProcessStartInfo(applicationLocation) { Arguments = connectionParameters };
-            Process.Start(startInfo);
+            Process.Start(startInfo)?.Dispose();
         }
 
         /// <summary>
@@ -129,6 +129,7 @@ namespace Autodesk.Map.IM.WaterAnalysis
             {
                 // A missing or empty Location value leaves the result empty.
                 string ssaLocation = installationRegistry.GetValue(REG_KEY_LOCATION)?.ToString();
+                installationRegistry.Dispose();
                 if (!string.IsNullOrEmpty(ssaLocation))
                 {
                     installationLocation = Path.Combine(ssaLocation, APP_NAME);
