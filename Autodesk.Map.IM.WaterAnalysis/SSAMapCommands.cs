@@ -186,11 +186,11 @@ namespace Autodesk.Map.IM.WaterAnalysis
         /// <summary>
         /// Gets the sqlite connection parameters.
         /// </summary>
-        /// <param name="connIdentifierr">The connection identifier.</param>
+        /// <param name="connIdentifier">The connection identifier.</param>
         /// <returns></returns>
-        private string getSQLiteConnectionParameters(ConnectionIdentifier.SQLite connIdentifierr)
+        private string getSQLiteConnectionParameters(ConnectionIdentifier.SQLite connIdentifier)
         {
-            return string.Format("-db \"{0}\" -conn \"{1}\"", escapeArgument(connIdentifierr.DatabaseType), escapeArgument(connIdentifierr.SafeConnectionString));
+            return string.Format("-db \"{0}\" -conn \"{1}\"", escapeArgument(connIdentifier.DatabaseType), escapeArgument(connIdentifier.SafeConnectionString));
         }
 
         /// <summary>
